@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace Brirorex
+{
+    public partial class App : Application
+    {
+    }
+}
