@@ -7,7 +7,7 @@ namespace Brirorex.IO
     /// <summary>
     /// Mini, Normal and Full are ordered by how much each CSV row holds.
     /// </summary>
-    public enum CsvDetailLevel { Mini,Normal, Full }
+    public enum CsvDetailLevel { Mini,Normal, Full, Disabled }
     public delegate void ConnectionStateChanged_eventHandler(object sender, bool isConnected);
     public delegate void DataRecieved_eventHandler(object sender, byte[] data);
     

@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Diagnostics;
 using System.Globalization;
+using System.Linq.Expressions;
 using System.Windows.Media.Media3D;
 using static Brirorex.Models.Messages;
 
@@ -88,6 +89,15 @@ namespace Brirorex.Models
                 return;
             }
             handler(this, eventArgs);
+        }
+
+        /// <summary>
+        /// Raises PropertyChanged for the member that the expression names, as in
+        /// NotifyOfPropertyChange(() => this.Channel).
+        /// </summary>
+        protected void NotifyOfPropertyChange<TProperty>(Expression<Func<TProperty>> property)
+        {
+            OnPropertyChanged(new PropertyChangedEventArgs(((MemberExpression)property.Body).Member.Name));
         }
     }
 

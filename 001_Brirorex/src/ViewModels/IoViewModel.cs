@@ -1,6 +1,7 @@
 using Brirorex.Helpers;
 using Brirorex.Models;
 using static Brirorex.Models.Calibration;
+using CalibrationData = Brirorex.Models.Calibration.CalibrationData;
 using Brirorex.Models.DeviceData;
 using lib_GardazoProt_SW.NET.Types;
 using System;

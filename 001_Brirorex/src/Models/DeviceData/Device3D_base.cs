@@ -4,12 +4,11 @@ using System.Diagnostics;
 using System.Linq;
 using Brirorex.Helpers;
 using HelixToolkit.Wpf;
-using Messages;
+using static Brirorex.Models.Messages;
 using System.Windows.Threading;
 using System.Windows.Media.Media3D;
 using System.ComponentModel;
 using Brirorex.DataStructures;
-using ModelFase = Messages.ModelFase;
 using Newtonsoft.Json;
 using System.IO;
 using System.Reflection;
@@ -383,7 +382,7 @@ namespace  Brirorex.Models.DeviceData
             MessageType msgType;
             if (Messages.DictTypeToEnumeration.TryGetValue(message.GetType(), out msgType)) {
                 switch (msgType) {
-                    case MessageType.MSG_POSITION_QUATERNION:
+                    case MessageType.PositionQuaternion:
                         sourceID = (byte)((PositionQuaternion)message).SourceID;
                         break;
                 }
@@ -431,7 +430,7 @@ namespace  Brirorex.Models.DeviceData
             MessageType messageType;
             if (Messages.DictTypeToEnumeration.TryGetValue(message.GetType(), out messageType)) {
                 switch (messageType) {
-                    case MessageType.MSG_POSITION_QUATERNION:
+                    case MessageType.PositionQuaternion:
                         PositionQuaternion msgPositionQuaternion = ((PositionQuaternion)message);
                         // A message is accepted only when both the device Uid and the source id
                         // match. Messages of any other known or unknown type return true without

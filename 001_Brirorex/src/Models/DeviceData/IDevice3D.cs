@@ -1,6 +1,5 @@
 using Brirorex.Controls;
 using Brirorex.Helpers;
-using EvvoLiaProtocol;
 using System;
 using System.Windows.Media.Imaging;
 using System.Windows.Media.Media3D;
