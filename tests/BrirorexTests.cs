@@ -6,6 +6,7 @@ using Brirorex.Helpers.CustomCollections;
 using Brirorex.IO;
 using Brirorex.Models;
 using Brirorex.Models.DeviceData;
+using Newtonsoft.Json;
 using Xunit;
 
 public class BrirorexTests
@@ -68,5 +69,26 @@ public class BrirorexTests
         Assert.Equal(7, max.HeapPeekRoot().Key);
         min.HeapDelete(new HeapData(3));
         Assert.Equal(5, min.HeapPeekRoot().Key);
+    }
+
+    [Fact]
+    public void EveryThemeNamesModelsThatShipWithTheProgram()
+    {
+        string dir = Path.Combine(AppContext.BaseDirectory, "resources");
+        var themes = JsonConvert.DeserializeObject<ThemesDescriptor>(File.ReadAllText(Path.Combine(dir, "themes.json")));
+        var models = JsonConvert.DeserializeObject<Device3DModels.jsonModels>(File.ReadAllText(Path.Combine(dir, "models.json")));
+
+        foreach (string themeName in new[] { "Normal", "Fast", "Pcb Normal", "Pcb Fast" })
+        {
+            var theme = themes.getThemeFromName(themeName);
+            foreach (string modelName in new[] { theme.Source, theme.Sensor, theme.VirtualSensor, theme.AnimatedSensor })
+            {
+                var model = models.getModelFromName(modelName);
+                Assert.True(File.Exists(Path.Combine(dir, model.Model)), model.Model);
+                Assert.True(File.Exists(Path.Combine(dir, model.Icon)), model.Icon);
+                Assert.Equal(3, model.Translation.Length);
+                Assert.Equal(3, model.Rotation.Length);
+            }
+        }
     }
 }

@@ -77,7 +77,8 @@ namespace Brirorex.Models
         {
             PositionQuaternion,
             CurrentAndFrequency,
-            Calibration
+            Calibration,
+            PositionXYZRPY
         }
         /// <summary>
         /// Maps each message class to its enum value, so a new message class needs an entry here
@@ -87,11 +88,13 @@ namespace Brirorex.Models
             {typeof(PositionQuaternion), MessageType.PositionQuaternion},
             {typeof(CurrentAndFrequency), MessageType.CurrentAndFrequency},
             {typeof(Calibration),MessageType.Calibration},
+            {typeof(PositionXYZRPY),MessageType.PositionXYZRPY},
         };
         public static readonly Dictionary<MessageType, string> DictEnumToString = new Dictionary<MessageType, string>() {
             {MessageType.PositionQuaternion, "Position Quaternion}"},
             {MessageType.CurrentAndFrequency, "Current and frequency"},
             {MessageType.Calibration,"Calibration"},
+            {MessageType.PositionXYZRPY,"Position XYZRPY"},
         };
     }
 }

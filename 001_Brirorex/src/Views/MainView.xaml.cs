@@ -12,6 +12,7 @@ namespace Brirorex.Views
         public MainView()
         {
             InitializeComponent();
+            DataContext = new MainViewModel();
         }
 
         private void Window_Closing(object sender, CancelEventArgs e)

@@ -91,7 +91,7 @@ namespace Brirorex.Models.DeviceData
 			return $"Animated sensor [{Uid.ToString()}]";
 		}
 
-		public new bool HandleMessage(IDeviceMessage message)
+		public override bool HandleMessage(IDeviceMessage message)
 		{
 			return base.HandleMessage(message);
 

@@ -334,10 +334,10 @@ namespace Brirorex.Models.DeviceData
 		}
 
 		/// <summary>
-		/// Declared new: calibration statistics update only when called through a Device3DSensor
-		/// reference, and the base handler then always runs.
+		/// Updates the calibration statistics from a Calibration message, and the base handler then
+		/// always runs.
 		/// </summary>
-		public new bool HandleMessage(IDeviceMessage message)
+		public override bool HandleMessage(IDeviceMessage message)
 		{
 			if (Messages.DictTypeToEnumeration.TryGetValue(message.GetType(), out var messageType) && messageType == Messages.MessageType.Calibration)
 			{

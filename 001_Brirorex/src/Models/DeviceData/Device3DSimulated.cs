@@ -60,10 +60,9 @@ namespace Brirorex.Models.DeviceData
 
 
 		/// <summary>
-		/// Hides rather than overrides the base method: a call through a Device3D_base reference
-		/// skips this version.
+		/// Overrides the base method, so a call through a Device3D_base reference runs this version.
 		/// </summary>
-		public new bool HandleMessage(IDeviceMessage message)
+		public override bool HandleMessage(IDeviceMessage message)
 		{
 			return base.HandleMessage(message);
 		}

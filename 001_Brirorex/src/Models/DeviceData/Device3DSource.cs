@@ -80,10 +80,10 @@ namespace Brirorex.Models.DeviceData
 		}
 
 		/// <summary>
-		/// Declared new, not override: only a call through a Device3DSource reference copies the
-		/// values. The base handler still runs afterwards for every message type.
+		/// Copies the values of a CurrentAndFrequency message. The base handler still runs
+		/// afterwards for every message type.
 		/// </summary>
-		public new bool HandleMessage(IDeviceMessage message)
+		public override bool HandleMessage(IDeviceMessage message)
 		{
 			if (Messages.DictTypeToEnumeration.TryGetValue(message.GetType(),out var messageType) && messageType == Messages.MessageType.CurrentAndFrequency)
 			{

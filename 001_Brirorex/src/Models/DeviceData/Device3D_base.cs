@@ -419,7 +419,7 @@ namespace  Brirorex.Models.DeviceData
         /// </summary>
         /// <returns>false if the message belongs to another device or source;
         /// true otherwise</returns>
-        public bool HandleMessage(IDeviceMessage message) {
+        public virtual bool HandleMessage(IDeviceMessage message) {
             // Count how many messages arrived per each message type
             MessageFrequency.Count(message.MsgId);
 
@@ -433,8 +433,8 @@ namespace  Brirorex.Models.DeviceData
                     case MessageType.PositionQuaternion:
                         PositionQuaternion msgPositionQuaternion = ((PositionQuaternion)message);
                         // A message is accepted only when both the device Uid and the source id
-                        // match. Messages of any other known or unknown type return true without
-                        // being applied.
+                        // match. A PositionXYZRPY, below, needs only the Uid to match. Messages of
+                        // any other known or unknown type return true without being applied.
                         if (msgPositionQuaternion.From.Uid != Uid || msgPositionQuaternion.SourceID != this.SourceID)
                             return false;
 
@@ -443,6 +443,13 @@ namespace  Brirorex.Models.DeviceData
                         // This assignment matches the value already checked above, so it leaves
                         // SourceID unchanged.
                         UpdateModelSource(msgPositionQuaternion.SourceID);
+                        break;
+                    case MessageType.PositionXYZRPY:
+                        PositionXYZRPY msgPositionXYZRPY = ((PositionXYZRPY)message);
+                        if (msgPositionXYZRPY.From.Uid != Uid)
+                            return false;
+
+                        UpdateModelTransform(msgPositionXYZRPY.Rotation, msgPositionXYZRPY.Translate);
                         break;
                 }
 
