@@ -44,6 +44,7 @@ namespace Brirorex.IO
     {
         private readonly HidDevice device;
         private HidStream stream;
+        private byte[] report;
 
         public CustomHidDevice(HidDevice device)
         {
@@ -62,6 +63,7 @@ namespace Brirorex.IO
             if (!device.TryOpen(out HidStream opened))
                 return false;
             stream = opened;
+            report = new byte[device.GetMaxInputReportLength()];
             return true;
         }
 
@@ -80,7 +82,6 @@ namespace Brirorex.IO
             try
             {
                 stream.ReadTimeout = timeoutMs;
-                byte[] report = new byte[device.GetMaxInputReportLength()];
                 int count = Math.Min(stream.Read(report) - 1, length);
                 Array.Copy(report, 1, buffer, 0, count);
                 return count;
