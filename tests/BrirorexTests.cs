@@ -25,10 +25,13 @@ public class BrirorexTests
 
         var logger = new CsvLogger(file);
         logger.Log(new CalibrationData(jig, message));
+        logger.DetailLevel = CsvDetailLevel.Normal;
+        logger.Log(message);
         logger.Close();
 
         string stamp = jig.Timestamp.ToString("yyyy-MM-dd HH:mm:ss.ffff", CultureInfo.InvariantCulture);
-        Assert.Equal(new[] { $"Calibration;Jig;{stamp};12.5;90;Calibration;42;1;0.80;-0.40;0.20;2.00;2.50;3.00;UID;42;MsgID;7" },
+        Assert.Equal(new[] { $"Calibration;Jig;{stamp};12.5;90;Calibration;42;1;0.80;-0.40;0.20;2.00;2.50;3.00;UID;42;MsgID;7",
+            "Calibration;42;1;0.80;-0.40;0.20;2.00;2.50;3.00" },
             File.ReadAllLines(file));
         File.Delete(file);
     }

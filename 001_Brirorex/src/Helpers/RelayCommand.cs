@@ -34,6 +34,9 @@ namespace Brirorex.Helpers
 
         public bool CanExecute(object parameter)
         {
+            // WPF may ask about a placeholder item, such as a removed row's {DisconnectedItem}.
+            if (parameter != null && !(parameter is T))
+                return false;
             return canExecute((T)parameter);
         }
 

@@ -114,11 +114,12 @@ namespace Brirorex.IO
         }
 
         /// <summary>
-        /// "" once the device is gone, which is how a reader tells that it was unplugged.
+        /// Asks the device each time, uncached, so it is "" once the device is gone, which is how
+        /// a reader tells that it was unplugged.
         /// </summary>
         public string Manufacturer()
         {
-            return Query(device.GetManufacturer);
+            return Query(() => device.GetManufacturer(GetStringFlags.Uncached));
         }
 
         public string Product()

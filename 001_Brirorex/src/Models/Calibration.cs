@@ -134,6 +134,7 @@ namespace Brirorex.Models
             {
                 case CsvDetailLevel.Disabled:
                 case CsvDetailLevel.Mini:
+                case CsvDetailLevel.Normal:
 
                     // The channel is written as its numeric value (0, 1 or 2), not as its name.
                     csvEntries.Add($"{((byte)this.Channel).ToString(FormatCulture)}");

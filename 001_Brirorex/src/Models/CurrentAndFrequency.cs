@@ -161,12 +161,13 @@ namespace Brirorex.Models
 
             csvEntries.Add("SourceInfo");
 
-            // Disabled and Mini write the same six columns; only Full adds the base columns after
-            // them.
+            // Disabled, Mini and Normal write the same six columns; only Full adds the base columns
+            // after them.
             switch (Level)
             {
                 case CsvDetailLevel.Disabled:
                 case CsvDetailLevel.Mini:
+                case CsvDetailLevel.Normal:
                     // Every value is rounded to two decimals, for example 1.236 becomes "1.24", so
                     // finer precision is lost in the log.
                     csvEntries.Add($"{this.XCurrent.ToString("F2", FormatCulture)}");
