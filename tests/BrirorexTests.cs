@@ -1,11 +1,16 @@
 using System;
 using System.Globalization;
 using System.IO;
+using System.Runtime.InteropServices;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
 using Brirorex.DataStructures;
 using Brirorex.Helpers.CustomCollections;
 using Brirorex.IO;
 using Brirorex.Models;
 using Brirorex.Models.DeviceData;
+using Microsoft.Win32.SafeHandles;
 using Newtonsoft.Json;
 using Xunit;
 
@@ -92,6 +97,63 @@ public class BrirorexTests
                 Assert.Equal(3, model.Translation.Length);
                 Assert.Equal(3, model.Rotation.Length);
             }
+        }
+    }
+
+    [Fact]
+    public void StandardDeviationFollowsAReplacedSample()
+    {
+        var sd = new StandardDeviation();
+        foreach (double sample in new[] { 1.0, 2, 3 })
+            sd.AddMeasurement(sample);
+
+        sd.Replace(3, 6);
+
+        // 1, 2 and 6: mean 3, squared deviations 4 + 1 + 9 over n - 1 = 2
+        Assert.Equal(Math.Sqrt(7), sd.Get(), 9);
+    }
+
+    static readonly string MissingPort = Path.Combine(Path.GetTempPath(), "no-such-serial-port");
+
+    [Fact]
+    public void JigStoppedFirstOrOnAPortThatWillNotOpenSaysDisconnected()
+    {
+        var jig = new CalibrationJig();
+        jig.Stop();
+
+        jig.Start(MissingPort);
+
+        Assert.True(SpinWait.SpinUntil(() => jig.ConnectionStatus == "Disconnected", 5000), jig.ConnectionStatus);
+        Assert.False(jig.IsConnected);
+    }
+
+    [DllImport("libc")]
+    static extern int openpty(out int master, out int slave, byte[] name, IntPtr termp, IntPtr winp);
+
+    [Fact]
+    public void GrblCommandIsAcknowledgedByOkAndAPortThatWillNotOpenSaysDisconnected()
+    {
+        var missing = new GrblControl();
+        missing.Connect(MissingPort);
+        Assert.True(SpinWait.SpinUntil(() => missing.ConnectionStatus == "Disconnected", 5000), missing.ConnectionStatus);
+
+        // A pseudo-terminal pair stands in for the controller's serial port.
+        byte[] name = new byte[128];
+        Assert.Equal(0, openpty(out int master, out int slave, name, IntPtr.Zero, IntPtr.Zero));
+        using (var controller = new FileStream(new SafeFileHandle((IntPtr)master, true), FileAccess.ReadWrite, 1))
+        using (new SafeFileHandle((IntPtr)slave, true))
+        {
+            var grbl = new GrblControl();
+            grbl.Connect(Encoding.ASCII.GetString(name).TrimEnd('\0'));
+            Assert.True(SpinWait.SpinUntil(() => grbl.Port.IsOpen, 5000));
+
+            Task<bool> acknowledged = grbl.ExecuteCommand();
+            byte[] command = new byte[64];
+            Assert.Equal("G0X0Y0\n", Encoding.ASCII.GetString(command, 0, controller.Read(command, 0, command.Length)));
+            controller.Write(Encoding.ASCII.GetBytes("ok\n"));
+
+            Assert.True(acknowledged.Wait(5000) && acknowledged.Result);
+            grbl.Port.Close();
         }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.InteropServices;
 using lib_GardazoProt_SW.NET;
 using lib_GardazoProt_SW.NET.Types;
 using Xunit;
@@ -102,5 +103,18 @@ public class GardazoProtTests
         prot.ParseReceivedData(overlong, "s");
 
         Assert.Equal(0, events);
+    }
+
+    [Fact]
+    public void SaveAsDefaultMarshalsToThirteenBytes()
+    {
+        var packet = new SaveAsDefault { packetType = (byte)PacketType.SaveAsDefault, UUID = new uint[] { 0x04030201, 0x08070605, 0x0C0B0A09 } };
+        byte[] bytes = new byte[Marshal.SizeOf<SaveAsDefault>()];
+        IntPtr buffer = Marshal.AllocHGlobal(bytes.Length);
+        Marshal.StructureToPtr(packet, buffer, false);
+        Marshal.Copy(buffer, bytes, 0, bytes.Length);
+        Marshal.FreeHGlobal(buffer);
+
+        Assert.Equal(new byte[] { 0x10, 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12 }, bytes);
     }
 }

@@ -28,10 +28,10 @@ namespace Brirorex.Controls
         {
             InitializeComponent();
             animState = AnimatedChargingState.GetInstance();
-            // Each control subscribes once in its constructor; the timer fires on a pool thread,
-            // so the handler moves to the UI dispatcher before touching dependency properties, and
-            // does nothing when no Application is running.
-            animState.NewLevel += (s, level) =>
+            // Each control listens while it is loaded, so one taken out of the window is let go;
+            // the timer fires on a pool thread, so the handler moves to the UI dispatcher before
+            // touching dependency properties, and does nothing when no Application is running.
+            AnimatedChargingState.NewLevelEventHandler onNewLevel = (s, level) =>
             {
                 Application.Current?.Dispatcher.InvokeAsync(() =>
                 {
@@ -58,6 +58,8 @@ namespace Brirorex.Controls
                     }
                 });
             };
+            Loaded += (s, e) => animState.NewLevel += onNewLevel;
+            Unloaded += (s, e) => animState.NewLevel -= onNewLevel;
         }
 
         protected void RaisePropertyChanged(PropertyChangedEventArgs eventArgs)

@@ -62,13 +62,13 @@ namespace Brirorex.Helpers
             msgLastCount = now;
 
             // E.g. with a 1 s window and 40 calls spread over 1.02 s, CountPerSecond becomes 40
-            // and msgDt keeps 0.02 s toward the next window, since it is reduced rather than
-            // zeroed.
+            // and msgDt keeps 0.02 s toward the next window, since it is reduced by whole windows
+            // rather than zeroed; a pause of several windows is dropped at once.
             if (msgDt > msgInverseUpdateFrequency)
             {
                 CountPerSecond = msgCount / msgInverseUpdateFrequency;
                 msgCount = 0;
-                msgDt -= msgInverseUpdateFrequency;
+                msgDt %= msgInverseUpdateFrequency;
             }
         }
         /// <summary>
@@ -81,15 +81,14 @@ namespace Brirorex.Helpers
             if (prevMsgId != null && (byte)(prevMsgId + 1) != msgId)
             {
                 //how many messages were lost since last message?
-                //byte goes from 0 to 255, so 1 less than 256...
-                //targeting 255 directly to 0 rather than 256 0, going back to 1
-                var counter = ((msgId - prevMsgId.Value + 255) % 255) - 1 ;
+                //byte goes from 0 to 255, so 256 ids before it wraps to 0
+                var counter = ((msgId - prevMsgId.Value + 256) % 256) - 1 ;
                 
-                // E.g. prev 10 and id 13 give (3 + 255) % 255 - 1 = 2 lost; prev 254 and id 0 give
-                // 1 % 255 - 1 = 0, which is raised to 1 here.
+                // E.g. prev 10 and id 13 give (3 + 256) % 256 - 1 = 2 lost; prev 254 and id 0 give
+                // 2 % 256 - 1 = 1.
                 if (counter == 0)
                 {
-                    //targeting 255 directly to 0 rather than 256 0
+                    //a gap holds at least one lost id
                     counter = 1;
                 }
 
@@ -106,7 +105,7 @@ namespace Brirorex.Helpers
             {
                 LostPerSecond = lostCount / lostInverseUpdateFrequency;
                 lostCount = 0;
-                lostDt -= lostInverseUpdateFrequency;
+                lostDt %= lostInverseUpdateFrequency;
             }
 
 

@@ -64,6 +64,16 @@ namespace Brirorex.Helpers
             }
         }
 
+        /// <summary>
+        /// Clear raises a Reset that names no old items, so they are unhooked here first.
+        /// </summary>
+        protected override void ClearItems()
+        {
+            foreach (T item in this)
+                item.PropertyChanged -= item_PropertyChanged;
+            base.ClearItems();
+        }
+
         void item_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             // Reset tells listeners to re-read the whole collection, because the standard
@@ -161,8 +171,8 @@ namespace Brirorex.Helpers
             double pitchCos = Math.Cos(pitch);
 
             q.W = pitchCos * rollCos * yawCos + pitchSin * rollSin * yawSin;
-            q.X = pitchCos * rollSin * yawCos + pitchSin * rollCos * yawSin;
-            q.Y = pitchSin * rollCos * yawCos - pitchCos * rollSin * yawSin;
+            q.X = pitchCos * rollSin * yawCos - pitchSin * rollCos * yawSin;
+            q.Y = pitchSin * rollCos * yawCos + pitchCos * rollSin * yawSin;
             q.Z = pitchCos * rollCos * yawSin - pitchSin * rollSin * yawCos;
             return q;
         }

@@ -16,11 +16,13 @@ namespace Brirorex.IO
         public static async Task<string> ReadLineAsync(this SerialPort serialPort)
         {
             byte[] buffer = new byte[1];
+            char[] chars = new char[serialPort.Encoding.GetMaxCharCount(1)];
+            Decoder decoder = serialPort.Encoding.GetDecoder();
             string ret = string.Empty;
             do
             {
                 await serialPort.BaseStream.ReadAsync(buffer, 0, 1);
-                ret += serialPort.Encoding.GetString(buffer);
+                ret += new string(chars, 0, decoder.GetChars(buffer, 0, 1, chars, 0));
             } while (!ret.EndsWith(serialPort.NewLine));
             return ret.Substring(0, ret.Length - serialPort.NewLine.Length);
         }

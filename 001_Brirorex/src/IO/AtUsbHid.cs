@@ -84,25 +84,37 @@ namespace Brirorex.IO
                     {
                         _OnConnectionStateChanged(this, _isConnected);                       
                     }
-                    while (_isConnected)
+                    try
                     {
-                        HidReport report = device.FastReadReport();
-                        if(report.ReportId == 0x02)
+                        while (_isConnected)
                         {
-                            if (_OnDataRecieved != null)
+                            HidReport report = device.FastReadReport();
+                            if(report.ReportId == 0x02)
                             {
-                                _OnDataRecieved(this, report.Data);
+                                if (_OnDataRecieved != null)
+                                {
+                                    _OnDataRecieved(this, report.Data);
+                                }
                             }
+                            else
+                            {
+                                device.CloseDevice();
+                                _isConnected = false;
+                                if (_OnConnectionStateChanged != null)
+                                {
+                                    _OnConnectionStateChanged(this, _isConnected);                           
+                                }                            
+                            }                        
                         }
-                        else
+                    }
+                    finally
+                    {
+                        // Stop aborts this thread in the middle of a read; the device is closed here.
+                        if (_isConnected)
                         {
                             device.CloseDevice();
                             _isConnected = false;
-                            if (_OnConnectionStateChanged != null)
-                            {
-                                _OnConnectionStateChanged(this, _isConnected);                           
-                            }                            
-                        }                        
+                        }
                     }
                 }                
             }
@@ -130,7 +142,7 @@ namespace Brirorex.IO
         public void Stop()
         {
             _shouldStop = true;
-            _workerThread.Abort();
+            _workerThread?.Abort();
         }
     }
 }

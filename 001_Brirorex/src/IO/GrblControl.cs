@@ -3,7 +3,8 @@
  * through PropertyChanged. Connect builds the port and starts a named background thread; that
  * thread opens the port, polls every 10 ms until the volatile stop flag is set, then closes the
  * port. Disconnect closes the port, sets the flag and aborts the thread. IsConnected follows the
- * thread's lifetime, and WriteLine and ExecuteCommand depend on it, so Connect must run first.
+ * thread's lifetime and the open port, and WriteLine and ExecuteCommand depend on it, so Connect
+ * must run first.
  * ExecuteCommand sends a fixed move and waits for one reply line on a separate task.
  */
 using System;
@@ -70,13 +71,13 @@ namespace Brirorex.IO
         volatile bool _shouldStop;
 
         /// <summary>
-        /// True only while the worker thread runs, which is not the same as the port being open.
+        /// True only while the worker thread runs and has the port open.
         /// </summary>
         public bool IsConnected
         {
             get
             {
-                if ((_workerThread != null) && (_workerThread.IsAlive))
+                if ((_workerThread != null) && (_workerThread.IsAlive) && Port.IsOpen)
                     return true;
                 else
                     return false;
@@ -114,9 +115,10 @@ namespace Brirorex.IO
             }
             catch (Exception e)
             {
-                // Open and I/O errors end up here. They are only printed, then the thread exits,
-                // which makes IsConnected false.
+                // Open and I/O errors end up here. They are printed, the status says so, and the
+                // thread exits, which makes IsConnected false.
                 Console.WriteLine(e.ToString());
+                ConnectionStatus = "Disconnected";
             }
             Console.WriteLine("Ending");
         }
@@ -137,9 +139,8 @@ namespace Brirorex.IO
             _workerThread.Name = "Serial";
             // Background, so the thread does not keep the process alive on exit.
             _workerThread.IsBackground = true;
-            _workerThread.Start();
-
             ConnectionStatus = "Connected: " + Port.PortName;
+            _workerThread.Start();
         }
         public void Disconnect()
         {
@@ -175,11 +176,13 @@ namespace Brirorex.IO
 
         public async Task<bool> ExecuteCommand()
         {
+            if (!IsConnected)
+                return false;
             WriteLine("G0X0Y0");
 
             string line = await ReadAsync();
-            // Contains is case-sensitive, so a reply of "ok" counts as false.
-            if (line.Contains("OK"))
+            // The controller acknowledges with "ok"; the case is not compared.
+            if (line.IndexOf("ok", StringComparison.OrdinalIgnoreCase) >= 0)
                 return true;
             else
                 return false;

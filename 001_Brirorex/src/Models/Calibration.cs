@@ -126,8 +126,7 @@ namespace Brirorex.Models
         {
             List<string> csvEntries = new List<string>();
             csvEntries.Add("Calibration");
-			// Unlike the other stream types, this row does write the source Uid, right after the
-			// tag.
+			// As in the source rows, the Uid follows the tag.
 			csvEntries.Add($"{this.From.Uid.ToString(FormatCulture)}");
 
 			switch (Level)

@@ -60,7 +60,7 @@ namespace Brirorex.Models
         {
             get
             {
-                if (_workerThread != null && _workerThread.IsAlive)
+                if (_workerThread != null && _workerThread.IsAlive && Port.IsOpen)
                 { return true; }
 
                 return false;
@@ -85,6 +85,7 @@ namespace Brirorex.Models
             catch (Exception e)
             {
                 Console.WriteLine(e.ToString());
+                ConnectionStatus = "Disconnected";
             }
             Console.WriteLine("Ending");
         }
@@ -100,8 +101,8 @@ namespace Brirorex.Models
             _workerThread = new Thread(workerProc);
             _workerThread.Name = "Serial";
             _workerThread.IsBackground = true;
-            _workerThread.Start();
             ConnectionStatus = "Connected: " + Port.PortName;
+            _workerThread.Start();
         }
         public void Stop()
         {
@@ -109,7 +110,7 @@ namespace Brirorex.Models
                 Port.Close();
 
             _shouldStop = true;
-            _workerThread.Abort();
+            _workerThread?.Abort();
             ConnectionStatus = "Disconnected";
         }
 

@@ -156,10 +156,9 @@ namespace Brirorex.Models
         public override IEnumerable<String> ToCsv(CultureInfo FormatCulture, CsvDetailLevel Level = CsvDetailLevel.Mini)
         {
             List<string> csvEntries = new List<string>();
-            // The result is discarded, so no Uid column is written here.
-            this.From.Uid.ToString(FormatCulture);
 
             csvEntries.Add("SourceInfo");
+            csvEntries.Add($"{this.From.Uid.ToString(FormatCulture)}");
 
             // Disabled, Mini and Normal write the same six columns; only Full adds the base columns
             // after them.

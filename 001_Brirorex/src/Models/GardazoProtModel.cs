@@ -91,12 +91,14 @@ namespace Brirorex.Models
                     else if (device.Manufacturer() == "")
                     {
                         // Raised on a separate thread because the handler calls Disconnect, which
-                        // joins this read thread and would deadlock if called from it.
+                        // joins this read thread and would deadlock if called from it. The loop
+                        // ends here, so the disconnect is raised once.
                         System.Threading.Thread thread = new System.Threading.Thread(() =>
                         {
                             OnUSBDisconnected?.Invoke(this);
                         });
                         thread.Start();
+                        break;
                     }
 
                     System.Threading.Thread.Yield();
@@ -199,14 +201,14 @@ namespace Brirorex.Models
                 if (!exists)
                 {
                     USBHID hid = new USBHID(devices[i]);
+                    // The handlers are attached before Connect starts the read thread, so no
+                    // packet or disconnect is missed.
+                    hid.OnDataReceived += Hid_OnDataReceived;
+                    hid.OnUSBDisconnected += Hid_OnUSBDisconnected;
 
                     if (hid.Connect())
                     {
                         Console.WriteLine("Connected to UBS device with serial number " + hid.SerialNumber);
-                        // The handlers are attached only after Connect has started the read
-                        // thread, so packets that arrive in between are dropped.
-                        hid.OnDataReceived += Hid_OnDataReceived;
-                        hid.OnUSBDisconnected += Hid_OnUSBDisconnected;
                         hids.Add(hid);
                     }
                 }

@@ -91,7 +91,7 @@ namespace Brirorex.Models
             {typeof(PositionXYZRPY),MessageType.PositionXYZRPY},
         };
         public static readonly Dictionary<MessageType, string> DictEnumToString = new Dictionary<MessageType, string>() {
-            {MessageType.PositionQuaternion, "Position Quaternion}"},
+            {MessageType.PositionQuaternion, "Position Quaternion"},
             {MessageType.CurrentAndFrequency, "Current and frequency"},
             {MessageType.Calibration,"Calibration"},
             {MessageType.PositionXYZRPY,"Position XYZRPY"},

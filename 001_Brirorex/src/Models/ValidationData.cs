@@ -51,9 +51,7 @@ namespace Brirorex.Models
             this.workData += difference / (double)this.count;
             double newDeviationUpdated = replaceWith - this.workData;
             int countMinusOne = this.count - 1;
-            // count / countMinusOne is integer division, for example 3/2 = 1, before it is
-            // multiplied.
-            this.sigma = this.sigma - this.count / countMinusOne * (oldDeviation * oldDeviation - newDeviation * newDeviationUpdated) - difference * newDeviationUpdated / countMinusOne;
+            this.sigma = this.sigma - (double)this.count / countMinusOne * (oldDeviation * oldDeviation - newDeviation * newDeviationUpdated) - difference * newDeviationUpdated / countMinusOne;
         }
 
         public void RemoveMeasurement(double measurement)

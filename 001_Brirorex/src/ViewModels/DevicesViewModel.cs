@@ -240,19 +240,21 @@ namespace Brirorex.ViewModels
                 });
             };
 
-            // Refreshes device properties every 100 ms starting at once, on a thread-pool thread
-            // rather than the UI thread.
+            // Refreshes device properties every 100 ms starting at once; the timer ticks on a
+            // thread-pool thread and hands the refresh to the UI thread.
             DeviceRenderTimer = new Timer(DevicePropertyUpdater, null, 0, 100);
         }
 
         private void DevicePropertyUpdater(Object state)
         {
-            // Indexes by count instead of foreach so that a concurrent change does not throw a
-            // collection-modified exception, though items may be skipped.
-            for (int i = 0; i < Devices.Count; i++)
+            // Devices are added and removed on the UI thread, so they are read there too.
+            Application.Current?.Dispatcher.InvokeAsync(() =>
             {
-                Devices[i]?.RefreshProperties();
-            }
+                for (int i = 0; i < Devices.Count; i++)
+                {
+                    Devices[i]?.RefreshProperties();
+                }
+            });
         }
         /// <summary>
         /// Returns the first device whose Uid matches, or null when none matches.

@@ -25,6 +25,10 @@ namespace Brirorex.ViewModels
         private SerialPort Port = new SerialPort("COM10", 115200);
         private string selectedPort = "";
         /// <summary>
+        /// Set while a jog, zero or run awaits its replies, so no second one reads them instead.
+        /// </summary>
+        private bool busy;
+        /// <summary>
         /// Created here but never wired to any command or to executeGCode, so nothing can cancel a
         /// running sequence through it.
         /// </summary>
@@ -54,6 +58,7 @@ namespace Brirorex.ViewModels
             }, () => IsConnected);
             JogPosCommand = new RelayCommand(async () =>
             {
+                busy = true;
                 // Drops any stale replies left in the input buffer so the next response read
                 // belongs to the command just sent.
                 Port.ReadExisting();
@@ -62,30 +67,36 @@ namespace Brirorex.ViewModels
                 // wherever the stage is now.
                 await executeGCode("g91");
                 await executeGCode($"g1 x{Stepsize} f9000");
-            }, () => IsConnected);
+                busy = false;
+            }, () => IsConnected && !busy);
             JogNegCommand = new RelayCommand(async () =>
             {
+                busy = true;
                 Port.ReadExisting();
                 await executeGCode("g21");
                 await executeGCode("g91");
                 await executeGCode($"g1 x{-Stepsize} f9000");
-            }, () => IsConnected);
+                busy = false;
+            }, () => IsConnected && !busy);
             ZeroCommand = new RelayCommand(async () =>
             {
+                busy = true;
                 Port.ReadExisting();
                 await executeGCode("g21");
                 // g92 redefines the current physical position as the origin without moving the
                 // stage.
                 await executeGCode("g92 X0 Y0 Z0");
-            }, () => IsConnected);
+                busy = false;
+            }, () => IsConnected && !busy);
             RunCommand = new RelayCommand(async () =>
             {
+                busy = true;
                 Port.ReadExisting();
                 await executeGCode("g21");//set units to mm
                 await executeGCode("g90");//set to absolute positioning
                 // The loop below uses absolute targets (g90), so its positions only count from
                 // where the stage stood when this ran.
-                await executeGCode("g92");//reset coordinates
+                await executeGCode("g92 X0 Y0 Z0");//reset coordinates
                 await executeGCode("g1 x0 f9000"); //set speed
                 // Starts at 1 and stops before StepCount, so with StepCount 5 and Stepsize 5 the
                 // stops are x-5, x-10, x-15, x-20 (StepCount-1 stops). StepCount 0 or 1 gives no
@@ -99,7 +110,8 @@ namespace Brirorex.ViewModels
 
                 }
                 await executeGCode("g1 x0 f9000");
-            }, () => IsConnected);
+                busy = false;
+            }, () => IsConnected && !busy);
 
 
         }

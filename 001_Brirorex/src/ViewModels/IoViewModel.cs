@@ -166,10 +166,10 @@ namespace Brirorex.ViewModels
         /// </summary>
         public void Close()
         {
-            UsbConnected = false;
-
             shouldClose = true;
             connectThread?.Join();
+
+            UsbConnected = false;
 
             GardazoProtModel?.Disconnect();
         }

@@ -217,6 +217,13 @@ namespace Brirorex.ViewModels
 						this.LogCount++;
 					}
 					return;
+				case Messages.MessageType.PositionXYZRPY:
+					if (this.LogEnabled_PositionXYZRPY)
+					{
+						this.logger.Log(message);
+						this.LogCount++;
+					}
+					return;
 				}
 				if (this.LogEnabled_UnknownMessages)
 				{

@@ -22,7 +22,7 @@ namespace Brirorex.Models.DeviceData
 			bool handled = false;
 			foreach (var item in this)
 				if (item.Uid == message.From.Uid && item.USBCommSerialNumber == (string)message.Context)
-					handled = item.HandleMessage(message);
+					handled |= item.HandleMessage(message);
 
 			if (!handled)
 			{
