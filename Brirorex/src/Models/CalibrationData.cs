@@ -55,7 +55,7 @@ namespace Brirorex.Models
 					return;
 				}
 				this._jigData = value;
-				this.RaisePropertyChanged(au.JigData);
+				this.RaisePropertyChanged(PropertyChangedEventArgsCache.JigData);
 			}
 		}
 
@@ -69,7 +69,7 @@ namespace Brirorex.Models
 					return;
 				}
 				this._calibrationMessage = value;
-				this.RaisePropertyChanged(au.CalibrationMessage);
+				this.RaisePropertyChanged(PropertyChangedEventArgsCache.CalibrationMessage);
 			}
 		}
 	}

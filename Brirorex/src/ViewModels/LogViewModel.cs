@@ -243,7 +243,7 @@ namespace Brirorex.ViewModels
 					return;
 				}
 				this._logEnabled_PositionQuaternion = value;
-				this.RaisePropertyChanged(au.LogEnabled_PositionQuaternion);
+				this.RaisePropertyChanged(PropertyChangedEventArgsCache.LogEnabled_PositionQuaternion);
 			}
 		}
 
@@ -257,7 +257,7 @@ namespace Brirorex.ViewModels
 					return;
 				}
 				this._logEnabled_PositionXYZMat = value;
-				this.RaisePropertyChanged(au.LogEnabled_PositionXYZMat);
+				this.RaisePropertyChanged(PropertyChangedEventArgsCache.LogEnabled_PositionXYZMat);
 			}
 		}
 
@@ -271,7 +271,7 @@ namespace Brirorex.ViewModels
 					return;
 				}
 				this._logEnabled_PositionXYZRPY = value;
-				this.RaisePropertyChanged(au.LogEnabled_PositionXYZRPY);
+				this.RaisePropertyChanged(PropertyChangedEventArgsCache.LogEnabled_PositionXYZRPY);
 			}
 		}
 
@@ -285,7 +285,7 @@ namespace Brirorex.ViewModels
 					return;
 				}
 				this._logEnabled_CurrentAndFrequency = value;
-				this.RaisePropertyChanged(au.LogEnabled_CurrentAndFrequency);
+				this.RaisePropertyChanged(PropertyChangedEventArgsCache.LogEnabled_CurrentAndFrequency);
 			}
 		}
 
@@ -299,7 +299,7 @@ namespace Brirorex.ViewModels
 					return;
 				}
 				this._logEnabled_UnknownMessages = value;
-				this.RaisePropertyChanged(au.LogEnabled_UnknownMessages);
+				this.RaisePropertyChanged(PropertyChangedEventArgsCache.LogEnabled_UnknownMessages);
 			}
 		}
 
@@ -313,7 +313,7 @@ namespace Brirorex.ViewModels
 					return;
 				}
 				this._logEnabled_UnknownDevices = value;
-				this.RaisePropertyChanged(au.LogEnabled_UnknownDevices);
+				this.RaisePropertyChanged(PropertyChangedEventArgsCache.LogEnabled_UnknownDevices);
 			}
 		}
 
@@ -327,7 +327,7 @@ namespace Brirorex.ViewModels
 					return;
 				}
 				this._logEnabled_CalibrationUnpaired = value;
-				this.RaisePropertyChanged(au.LogEnabled_CalibrationUnpaired);
+				this.RaisePropertyChanged(PropertyChangedEventArgsCache.LogEnabled_CalibrationUnpaired);
 			}
 		}
 
@@ -341,7 +341,7 @@ namespace Brirorex.ViewModels
 					return;
 				}
 				this._logEnabled_CalibrationData = value;
-				this.RaisePropertyChanged(au.LogEnabled_CalibrationData);
+				this.RaisePropertyChanged(PropertyChangedEventArgsCache.LogEnabled_CalibrationData);
 			}
 		}
 
@@ -355,7 +355,7 @@ namespace Brirorex.ViewModels
 					return;
 				}
 				this._logEnabled_ValidationData = value;
-				this.RaisePropertyChanged(au.LogEnabled_ValidationData);
+				this.RaisePropertyChanged(PropertyChangedEventArgsCache.LogEnabled_ValidationData);
 			}
 		}
 
@@ -369,7 +369,7 @@ namespace Brirorex.ViewModels
 					return;
 				}
 				this._logLevel = value;
-				this.RaisePropertyChanged(au.LogLevel);
+				this.RaisePropertyChanged(PropertyChangedEventArgsCache.LogLevel);
 			}
 		}
 
@@ -383,9 +383,9 @@ namespace Brirorex.ViewModels
 					return;
 				}
 				this._fullLogFilePath = value;
-				this.RaisePropertyChanged(au.LogFileName);
-				this.RaisePropertyChanged(au.LogFileFolder);
-				this.RaisePropertyChanged(au.FullLogFilePath);
+				this.RaisePropertyChanged(PropertyChangedEventArgsCache.LogFileName);
+				this.RaisePropertyChanged(PropertyChangedEventArgsCache.LogFileFolder);
+				this.RaisePropertyChanged(PropertyChangedEventArgsCache.FullLogFilePath);
 			}
 		}
 
@@ -403,7 +403,7 @@ namespace Brirorex.ViewModels
 					return;
 				}
 				this._logCount = value;
-				this.RaisePropertyChanged(au.LogCount);
+				this.RaisePropertyChanged(PropertyChangedEventArgsCache.LogCount);
 			}
 		}
 

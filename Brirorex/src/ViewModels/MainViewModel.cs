@@ -95,7 +95,7 @@ namespace Brirorex.ViewModels
 					return;
 				}
 				this._devicesVm = value;
-				this.RaisePropertyChanged(au.DevicesVm);
+				this.RaisePropertyChanged(PropertyChangedEventArgsCache.DevicesVm);
 			}
 		}
 
@@ -109,7 +109,7 @@ namespace Brirorex.ViewModels
 					return;
 				}
 				this._ioVm = value;
-				this.RaisePropertyChanged(au.IoVm);
+				this.RaisePropertyChanged(PropertyChangedEventArgsCache.IoVm);
 			}
 		}
 
@@ -123,7 +123,7 @@ namespace Brirorex.ViewModels
 					return;
 				}
 				this._logVm = value;
-				this.RaisePropertyChanged(au.LogVm);
+				this.RaisePropertyChanged(PropertyChangedEventArgsCache.LogVm);
 			}
 		}
 
@@ -137,7 +137,7 @@ namespace Brirorex.ViewModels
 					return;
 				}
 				this._calibrationVm = value;
-				this.RaisePropertyChanged(au.CalibrationVm);
+				this.RaisePropertyChanged(PropertyChangedEventArgsCache.CalibrationVm);
 			}
 		}
 
@@ -151,7 +151,7 @@ namespace Brirorex.ViewModels
 					return;
 				}
 				this._validationVm = value;
-				this.RaisePropertyChanged(au.ValidationVm);
+				this.RaisePropertyChanged(PropertyChangedEventArgsCache.ValidationVm);
 			}
 		}
 
@@ -165,7 +165,7 @@ namespace Brirorex.ViewModels
 					return;
 				}
 				this._calibrationJigVm = value;
-				this.RaisePropertyChanged(au.CalibrationJigVm);
+				this.RaisePropertyChanged(PropertyChangedEventArgsCache.CalibrationJigVm);
 			}
 		}
 
@@ -179,7 +179,7 @@ namespace Brirorex.ViewModels
 					return;
 				}
 				this._grblVm = value;
-				this.RaisePropertyChanged(au.GrblVm);
+				this.RaisePropertyChanged(PropertyChangedEventArgsCache.GrblVm);
 			}
 		}
 
@@ -197,7 +197,7 @@ namespace Brirorex.ViewModels
 					return;
 				}
 				this._adminMode = value;
-				this.RaisePropertyChanged(au.AdminMode);
+				this.RaisePropertyChanged(PropertyChangedEventArgsCache.AdminMode);
 			}
 		}
 

@@ -5,7 +5,7 @@ using Brirorex.Models;
 namespace Brirorex
 {
     /// <summary>
-    /// Interaction logic for StartupDialog.xaml
+    /// Interaction logic for StartUpDialog.xaml
     /// </summary>
     public partial class StartUpDialog : Window
     {

@@ -6,7 +6,7 @@ namespace Evvolia
     /// Cached change arguments, one per property name that the view models and CalibrationData
     /// raise, so a setter does not allocate a new PropertyChangedEventArgs each time.
     /// </summary>
-    internal static class au
+    internal static class PropertyChangedEventArgsCache
     {
         public static readonly PropertyChangedEventArgs AdminMode = new PropertyChangedEventArgs("AdminMode");
         public static readonly PropertyChangedEventArgs CalibrationJigVm = new PropertyChangedEventArgs("CalibrationJigVm");
