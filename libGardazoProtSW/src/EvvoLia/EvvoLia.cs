@@ -91,12 +91,12 @@ namespace EvvoLia
             // Each field is a 24-bit little-endian two's-complement value; the fourth byte copies
             // bit 7 of the top byte so BitConverter sees the same signed number. Example: bytes
             // 0x38, 0xFF, 0xFF give 0xFFFFFF38, which is -200, and -2.00 after the division below.
-            to32Pad[3] = (byte)(data[2] >> 7 == 1 ? 0xFF : 0x00); ;
+            to32Pad[3] = (byte)(data[2] >> 7 == 1 ? 0xFF : 0x00);
             // BitConverter follows the machine's byte order, so this decoding matches the device's
             // little-endian layout only on little-endian hosts.
             int posX = BitConverter.ToInt32(to32Pad, 0);
             // Position is scaled by 1/100. A raw value of 12345 becomes 123.45.
-            float posXf = (float)posX / 100.0f;
+            float posXf = posX / 100.0f;
 
             to32Pad = new byte[4];
             to32Pad[0] = data[3];
@@ -104,7 +104,7 @@ namespace EvvoLia
             to32Pad[2] = data[5];
             to32Pad[3] = (byte)(data[5] >> 7 == 1 ? 0xFF : 0x00);
             int posY = BitConverter.ToInt32(to32Pad, 0);
-            float posYf = (float)posY / 100.0f;
+            float posYf = posY / 100.0f;
 
             to32Pad = new byte[4];
             to32Pad[0] = data[6];
@@ -112,7 +112,7 @@ namespace EvvoLia
             to32Pad[2] = data[8];
             to32Pad[3] = (byte)(data[8] >> 7 == 1 ? 0xFF : 0x00);
             int posZ = BitConverter.ToInt32(to32Pad, 0);
-            float posZf = (float)posZ / 100.0f;
+            float posZf = posZ / 100.0f;
 
             to32Pad = new byte[4];
             to32Pad[0] = data[9];
@@ -122,7 +122,7 @@ namespace EvvoLia
             int QuatX = BitConverter.ToInt32(to32Pad, 0);
             // Quaternion parts are scaled by 1/1,000,000. A raw 500000 becomes 0.5. The largest
             // 24-bit value, 8,388,607, gives about 8.39, well over any unit-quaternion component.
-            float QuatXf = (float)QuatX / 1000000.0f;
+            float QuatXf = QuatX / 1000000.0f;
 
             to32Pad = new byte[4];
             to32Pad[0] = data[12];
@@ -130,7 +130,7 @@ namespace EvvoLia
             to32Pad[2] = data[14];
             to32Pad[3] = (byte)(data[14] >> 7 == 1 ? 0xFF : 0x00);
             int QuatY = BitConverter.ToInt32(to32Pad, 0);
-            float QuatYf = (float)QuatY / 1000000.0f;
+            float QuatYf = QuatY / 1000000.0f;
 
             to32Pad = new byte[4];
             to32Pad[0] = data[15];
@@ -138,7 +138,7 @@ namespace EvvoLia
             to32Pad[2] = data[17];
             to32Pad[3] = (byte)(data[17] >> 7 == 1 ? 0xFF : 0x00);
             int QuatZ = BitConverter.ToInt32(to32Pad, 0);
-            float QuatZf = (float)QuatZ / 1000000.0f;
+            float QuatZf = QuatZ / 1000000.0f;
 
             to32Pad = new byte[4];
             to32Pad[0] = data[18];
@@ -146,7 +146,7 @@ namespace EvvoLia
             to32Pad[2] = data[20];
             to32Pad[3] = (byte)(data[20] >> 7 == 1 ? 0xFF : 0x00);
             int QuatW = BitConverter.ToInt32(to32Pad, 0);
-            float QuatWf = (float)QuatW / 1000000.0f;
+            float QuatWf = QuatW / 1000000.0f;
 
             // A null carrier means the reading came through the event without context. Only one
             // event family fires per packet: the plain pair or the context pair, never both.
@@ -293,22 +293,22 @@ namespace EvvoLia
         /// frequencies, passed on without scaling. Both the current-and-frequency type and the
         /// source-data-with-calibration type come here, so only their first 24 bytes are read.
         /// </summary>
-        private void ParsePacket_CurrencyAndFrequency(Header header, byte[] data, ContextCarrier contextCarrier)
+        private void ParsePacket_CurrentAndFrequency(Header header, byte[] data, ContextCarrier contextCarrier)
         {
-            float x = BitConverter.ToSingle(data, 0);
-            float y = BitConverter.ToSingle(data, 4);
-            float z = BitConverter.ToSingle(data, 8);
-            float x2 = BitConverter.ToSingle(data, 12);
-            float y2 = BitConverter.ToSingle(data, 16);
-            float z2 = BitConverter.ToSingle(data, 20);
+            float currentCoilX = BitConverter.ToSingle(data, 0);
+            float currentCoilY = BitConverter.ToSingle(data, 4);
+            float currentCoilZ = BitConverter.ToSingle(data, 8);
+            float frequencyX = BitConverter.ToSingle(data, 12);
+            float frequencyY = BitConverter.ToSingle(data, 16);
+            float frequencyZ = BitConverter.ToSingle(data, 20);
 
             if(contextCarrier == null)
             {
-                OnCurrentAndFrequencyReceived?.Invoke(header, x, y, z, x2, y2, z2);
+                OnCurrentAndFrequencyReceived?.Invoke(header, currentCoilX, currentCoilY, currentCoilZ, frequencyX, frequencyY, frequencyZ);
             }
             else
             {
-                OnCurrentAndFrequencyWithContextReceived?.Invoke(header, x, y, z, x2, y2, z2, contextCarrier.Context);
+                OnCurrentAndFrequencyWithContextReceived?.Invoke(header, currentCoilX, currentCoilY, currentCoilZ, frequencyX, frequencyY, frequencyZ, contextCarrier.Context);
             }
         }
 
@@ -327,13 +327,8 @@ namespace EvvoLia
             ContextCarrier contextCarrier = new ContextCarrier(context);
             OnReceivedApplicationData_ContextCarrier(header, data, contextCarrier);
         }
-        /// <summary>
-        /// The parameter is typed object but is only ever a ContextCarrier or null here, so the
-        /// cast cannot fail for these callers.
-        /// </summary>
-        private void OnReceivedApplicationData_ContextCarrier(Header header, byte[] data, object contextCarrier)
+        private void OnReceivedApplicationData_ContextCarrier(Header header, byte[] data, ContextCarrier context)
         {
-            ContextCarrier context = (ContextCarrier)contextCarrier;
             // Payload types not listed are ignored with no error. Adding a new type means adding a
             // case here.
             switch (header.payloadType)
@@ -357,7 +352,7 @@ namespace EvvoLia
                     break;
                 case PayloadType_CurrentAndFrequency:
                 case PayloadType_SourceDataWithCalibration:
-                    ParsePacket_CurrencyAndFrequency(header, data, context);
+                    ParsePacket_CurrentAndFrequency(header, data, context);
                     break;
                 default:
                     break;
