@@ -179,7 +179,7 @@ namespace Brirorex.Models
         public bool Connect()
         {
             // Only devices with this vendor and product ID pair are searched for.
-            List<CustomHidDevice> devices = USBHID.FindDevices(0x0C17, 0x0D12);
+            List<CustomHidDevice> devices = USBHID.FindDevices(global::EvvoLia.EvvoLia.VendorID, global::EvvoLia.EvvoLia.ProductID);
             for (int i = 0; i < devices.Count; i++)
             {
                 // The device is opened first so that its serial number can be read for the
