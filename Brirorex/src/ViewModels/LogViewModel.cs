@@ -49,58 +49,58 @@ namespace Brirorex.ViewModels
 		{
 			IoVm.OnMessageReceived += delegate(object s, IDeviceMessage msg)
 			{
-				bool flag = false;
-				Device3D_base device3D_base = DevicesVm.FindDeviceFromId(msg.From.Uid);
-				if (device3D_base != null)
+				bool shouldLog = false;
+				Device3D_base device = DevicesVm.FindDeviceFromId(msg.From.Uid);
+				if (device != null)
 				{
-					flag = device3D_base.IncludeInLog;
+					shouldLog = device.IncludeInLog;
 				}
 				else if (this.LogEnabled_UnknownDevices)
 				{
-					flag = true;
+					shouldLog = true;
 				}
-				if (flag)
+				if (shouldLog)
 				{
 					this.log(msg);
 				}
 			};
 			CalibrationVm.CalibrationDataObtained += delegate(object s, CalibrationData data)
 			{
-				bool flag = false;
-				Device3D_base device3D_base = DevicesVm.FindDeviceFromId(data.CalibrationMessage.From.Uid);
-				if (device3D_base != null)
+				bool shouldLog = false;
+				Device3D_base device = DevicesVm.FindDeviceFromId(data.CalibrationMessage.From.Uid);
+				if (device != null)
 				{
-					flag = device3D_base.IncludeInLog;
+					shouldLog = device.IncludeInLog;
 				}
 				else if (this.LogEnabled_UnknownDevices)
 				{
-					flag = true;
+					shouldLog = true;
 				}
-				if (flag)
+				if (shouldLog)
 				{
 					this.log(data);
 				}
 			};
 			ValidationVm.ValidationDataObtained += delegate(object s, ValidationData data)
 			{
-				bool flag = false;
-				Device3D_base device3D_base = DevicesVm.FindDeviceFromId(data.PositionMessage.From.Uid);
-				if (device3D_base != null)
+				bool shouldLog = false;
+				Device3D_base device = DevicesVm.FindDeviceFromId(data.PositionMessage.From.Uid);
+				if (device != null)
 				{
-					flag = device3D_base.IncludeInLog;
+					shouldLog = device.IncludeInLog;
 				}
 				else if (this.LogEnabled_UnknownDevices)
 				{
-					flag = true;
+					shouldLog = true;
 				}
-				if (flag)
+				if (shouldLog)
 				{
 					this.log(data);
 				}
 			};
-			this.StartLogCommand = new RelayCommand(new Action(this.startLog), () => this.logger == null);
-			this.StopLogCommand = new RelayCommand(new Action(this.stopLog), () => this.logger != null);
-			this.OpenLogFolderCommand = new RelayCommand(new Action(this.openLogFolder), () => !string.IsNullOrEmpty(this.LogFileFolder));
+			this.StartLogCommand = new RelayCommand(this.startLog, () => this.logger == null);
+			this.StopLogCommand = new RelayCommand(this.stopLog, () => this.logger != null);
+			this.OpenLogFolderCommand = new RelayCommand(this.openLogFolder, () => !string.IsNullOrEmpty(this.LogFileFolder));
 		}
 
 		public event PropertyChangedEventHandler PropertyChanged;
@@ -121,13 +121,11 @@ namespace Brirorex.ViewModels
 		{
 			SaveFileDialog saveFileDialog = new SaveFileDialog
 			{
-				FileName = string.Format(DateTime.Now.ToString("yyyyMMdd_HHmmss"), Array.Empty<object>()),
+				FileName = DateTime.Now.ToString("yyyyMMdd_HHmmss"),
 				DefaultExt = ".csv",
 				Filter = "Csv File|*.csv|Text file|*.txt|All Files|*.*"
 			};
-			bool? flag = saveFileDialog.ShowDialog();
-			bool flag2 = true;
-			if (flag.GetValueOrDefault() == flag2 && flag != null)
+			if (saveFileDialog.ShowDialog() == true)
 			{
 				bool overWriteIfFileExists = true;
 				if (File.Exists(saveFileDialog.FileName))
@@ -154,11 +152,7 @@ namespace Brirorex.ViewModels
 
 		private void stopLog()
 		{
-			CsvLogger csvLogger = this.logger;
-			if (csvLogger != null)
-			{
-				csvLogger.Close();
-			}
+			this.logger?.Close();
 			this.logger = null;
 		}
 

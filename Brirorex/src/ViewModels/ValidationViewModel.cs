@@ -17,27 +17,9 @@ namespace Brirorex.ViewModels
 				PositionQuaternion positionQuaternion = msg as PositionQuaternion;
 				if (positionQuaternion != null)
 				{
-					CalibrationJigViewModel calibrationJigVm = CalibrationJigVm;
-					bool? flag;
-					if (calibrationJigVm == null)
+					if (CalibrationJigVm?.Jig?.IsConnected == true && CalibrationJigVm.Jig.Position != null)
 					{
-						flag = null;
-					}
-					else
-					{
-						CalibrationJig jig = calibrationJigVm.Jig;
-						flag = ((jig != null) ? new bool?(jig.IsConnected) : null);
-					}
-					bool? flag2 = flag;
-					bool flag3 = true;
-					if ((flag2.GetValueOrDefault() == flag3 & flag2 != null) && CalibrationJigVm.Jig.Position != null)
-					{
-						ValidationViewModel.ValidationDataObtained_eventhandler validationDataObtained = this.ValidationDataObtained;
-						if (validationDataObtained == null)
-						{
-							return;
-						}
-						validationDataObtained(this, new ValidationData(CalibrationJigVm.Jig.Position, positionQuaternion));
+						this.ValidationDataObtained?.Invoke(this, new ValidationData(CalibrationJigVm.Jig.Position, positionQuaternion));
 					}
 				}
 			};
