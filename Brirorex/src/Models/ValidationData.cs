@@ -11,65 +11,65 @@ namespace Brirorex.Models
     /// </summary>
     internal class StandardDeviation
     {
-        private double sigma;
+        private double squaredDeviationSum;
 
         private int count;
 
-        private double workData;
+        private double mean;
 
-        private double lastWorkData;
+        private double previousMean;
 
         public void AddMeasurement(double measurement)
         {
             if (this.count == 0)
             {
                 this.count = 1;
-                this.workData = measurement;
+                this.mean = measurement;
                 return;
             }
             this.count++;
-            this.lastWorkData = this.workData;
+            this.previousMean = this.mean;
             // Running mean, for example 2 and then 4 give 2 + (4-2)/2 = 3.
-            this.workData += (measurement - this.workData) / (double)this.count;
+            this.mean += (measurement - this.mean) / this.count;
             // Adds (x - old mean) * (x - new mean) to the sum of squared deviations; for 2 then 4
             // this is 2*1 = 2.
-            this.sigma += (measurement - this.lastWorkData) * (measurement - this.workData);
+            this.squaredDeviationSum += (measurement - this.previousMean) * (measurement - this.mean);
         }
 
         public double Get()
         {
             // With fewer than two samples the divisor is zero or less, so the result is NaN or
             // infinity; samples 2 and 4 give sqrt(2/1), about 1.414.
-            return Math.Sqrt(this.sigma / (double)(this.count - 1));
+            return Math.Sqrt(this.squaredDeviationSum / (this.count - 1));
         }
 
         public void Replace(double toReplace, double replaceWith)
         {
             double difference = replaceWith - toReplace;
-            double oldDeviation = toReplace - this.workData;
-            double newDeviation = replaceWith - this.workData;
-            this.workData += difference / (double)this.count;
-            double newDeviationUpdated = replaceWith - this.workData;
+            double oldDeviation = toReplace - this.mean;
+            double newDeviation = replaceWith - this.mean;
+            this.mean += difference / this.count;
+            double newDeviationUpdated = replaceWith - this.mean;
             int countMinusOne = this.count - 1;
-            this.sigma = this.sigma - (double)this.count / countMinusOne * (oldDeviation * oldDeviation - newDeviation * newDeviationUpdated) - difference * newDeviationUpdated / countMinusOne;
+            this.squaredDeviationSum = this.squaredDeviationSum - (double)this.count / countMinusOne * (oldDeviation * oldDeviation - newDeviation * newDeviationUpdated) - difference * newDeviationUpdated / countMinusOne;
         }
 
         public void RemoveMeasurement(double measurement)
         {
             // Mean after taking the sample away, for example a mean of 3 over 2 samples with 4
             // removed gives (6-4)/1 = 2.
-            this.lastWorkData = ((double)this.count * this.workData - measurement) / (double)(this.count - 1);
-            this.sigma -= (measurement - this.workData) * (measurement - this.lastWorkData);
-            this.workData = this.lastWorkData;
+            this.previousMean = (this.count * this.mean - measurement) / (this.count - 1);
+            this.squaredDeviationSum -= (measurement - this.mean) * (measurement - this.previousMean);
+            this.mean = this.previousMean;
             this.count--;
         }
 
         public void Reset()
         {
-            this.sigma = 0.0;
+            this.squaredDeviationSum = 0.0;
             this.count = 0;
-            this.workData = 0.0;
-            this.lastWorkData = 0.0;
+            this.mean = 0.0;
+            this.previousMean = 0.0;
         }
     }
 

@@ -177,17 +177,17 @@ namespace Brirorex.Models.DeviceData
 						sdChannelX_CoilCurrentY.RemoveMeasurement(oldTestPoint.CoilCurrent_Y);
 						sdChannelX_CoilCurrentZ.RemoveMeasurement(oldTestPoint.CoilCurrent_Z);
 
-						var sum = new Calibration.CalibrationData();
+						var mean = new Calibration.CalibrationData();
 						// The subtraction and division follow the numeric type of CalibrationData;
 						// long runs of add and subtract can build rounding error in the sums.
-						sum.BField_XAxis = channelXSum.BField_XAxis / Channel_X_SlidingWindowSamples.Count;
-						sum.BField_YAxis = channelXSum.BField_YAxis / Channel_X_SlidingWindowSamples.Count;
-						sum.BField_ZAxis = channelXSum.BField_ZAxis / Channel_X_SlidingWindowSamples.Count;
-						sum.CoilCurrent_X = channelXSum.CoilCurrent_X / Channel_X_SlidingWindowSamples.Count;
-						sum.CoilCurrent_Y = channelXSum.CoilCurrent_Y / Channel_X_SlidingWindowSamples.Count;
-						sum.CoilCurrent_Z = channelXSum.CoilCurrent_Z / Channel_X_SlidingWindowSamples.Count;
+						mean.BField_XAxis = channelXSum.BField_XAxis / Channel_X_SlidingWindowSamples.Count;
+						mean.BField_YAxis = channelXSum.BField_YAxis / Channel_X_SlidingWindowSamples.Count;
+						mean.BField_ZAxis = channelXSum.BField_ZAxis / Channel_X_SlidingWindowSamples.Count;
+						mean.CoilCurrent_X = channelXSum.CoilCurrent_X / Channel_X_SlidingWindowSamples.Count;
+						mean.CoilCurrent_Y = channelXSum.CoilCurrent_Y / Channel_X_SlidingWindowSamples.Count;
+						mean.CoilCurrent_Z = channelXSum.CoilCurrent_Z / Channel_X_SlidingWindowSamples.Count;
 
-						Channel_X_SlidingWindow = sum;
+						Channel_X_SlidingWindow = mean;
 
 						var sd = new Calibration.CalibrationData();
 						sd.BField_XAxis = sdChannelX_BField_XAxis.Get();
@@ -243,15 +243,15 @@ namespace Brirorex.Models.DeviceData
 						sdChannelY_CoilCurrentY.RemoveMeasurement(oldTestPoint.CoilCurrent_Y);
 						sdChannelY_CoilCurrentZ.RemoveMeasurement(oldTestPoint.CoilCurrent_Z);
 
-						var sum = new Calibration.CalibrationData();
-						sum.BField_XAxis = channelYSum.BField_XAxis / Channel_Y_SlidingWindowSamples.Count;
-						sum.BField_YAxis = channelYSum.BField_YAxis / Channel_Y_SlidingWindowSamples.Count;
-						sum.BField_ZAxis = channelYSum.BField_ZAxis / Channel_Y_SlidingWindowSamples.Count;
-						sum.CoilCurrent_X = channelYSum.CoilCurrent_X / Channel_Y_SlidingWindowSamples.Count;
-						sum.CoilCurrent_Y = channelYSum.CoilCurrent_Y / Channel_Y_SlidingWindowSamples.Count;
-						sum.CoilCurrent_Z = channelYSum.CoilCurrent_Z / Channel_Y_SlidingWindowSamples.Count;
+						var mean = new Calibration.CalibrationData();
+						mean.BField_XAxis = channelYSum.BField_XAxis / Channel_Y_SlidingWindowSamples.Count;
+						mean.BField_YAxis = channelYSum.BField_YAxis / Channel_Y_SlidingWindowSamples.Count;
+						mean.BField_ZAxis = channelYSum.BField_ZAxis / Channel_Y_SlidingWindowSamples.Count;
+						mean.CoilCurrent_X = channelYSum.CoilCurrent_X / Channel_Y_SlidingWindowSamples.Count;
+						mean.CoilCurrent_Y = channelYSum.CoilCurrent_Y / Channel_Y_SlidingWindowSamples.Count;
+						mean.CoilCurrent_Z = channelYSum.CoilCurrent_Z / Channel_Y_SlidingWindowSamples.Count;
 
-						Channel_Y_SlidingWindow = sum;
+						Channel_Y_SlidingWindow = mean;
 
 						var sd = new Calibration.CalibrationData();
 						sd.BField_XAxis = sdChannelY_BField_XAxis.Get();
@@ -304,15 +304,15 @@ namespace Brirorex.Models.DeviceData
 						sdChannelZ_CoilCurrentY.RemoveMeasurement(oldTestPoint.CoilCurrent_Y);
 						sdChannelZ_CoilCurrentZ.RemoveMeasurement(oldTestPoint.CoilCurrent_Z);
 
-						var sum = new Calibration.CalibrationData();
-						sum.BField_XAxis = channelZSum.BField_XAxis / Channel_Z_SlidingWindowSamples.Count;
-						sum.BField_YAxis = channelZSum.BField_YAxis / Channel_Z_SlidingWindowSamples.Count;
-						sum.BField_ZAxis = channelZSum.BField_ZAxis / Channel_Z_SlidingWindowSamples.Count;
-						sum.CoilCurrent_X = channelZSum.CoilCurrent_X / Channel_Z_SlidingWindowSamples.Count;
-						sum.CoilCurrent_Y = channelZSum.CoilCurrent_Y / Channel_Z_SlidingWindowSamples.Count;
-						sum.CoilCurrent_Z = channelZSum.CoilCurrent_Z / Channel_Z_SlidingWindowSamples.Count;
+						var mean = new Calibration.CalibrationData();
+						mean.BField_XAxis = channelZSum.BField_XAxis / Channel_Z_SlidingWindowSamples.Count;
+						mean.BField_YAxis = channelZSum.BField_YAxis / Channel_Z_SlidingWindowSamples.Count;
+						mean.BField_ZAxis = channelZSum.BField_ZAxis / Channel_Z_SlidingWindowSamples.Count;
+						mean.CoilCurrent_X = channelZSum.CoilCurrent_X / Channel_Z_SlidingWindowSamples.Count;
+						mean.CoilCurrent_Y = channelZSum.CoilCurrent_Y / Channel_Z_SlidingWindowSamples.Count;
+						mean.CoilCurrent_Z = channelZSum.CoilCurrent_Z / Channel_Z_SlidingWindowSamples.Count;
 
-						Channel_Z_SlidingWindow = sum;
+						Channel_Z_SlidingWindow = mean;
 
 						var sd = new Calibration.CalibrationData();
 						sd.BField_XAxis = sdChannelZ_BField_XAxis.Get();
