@@ -160,9 +160,8 @@ namespace Brirorex.Models
         public void Load()
         {
             ServerIpAddress = Brirorex.Properties.Settings.Default.udpServerIp;
-            // The cast truncates, so a stored value outside 0 to 65535 wraps around.
-            ServerPort = (UInt16)Brirorex.Properties.Settings.Default.udpServerPort;
-            ClientPort = (UInt16)Brirorex.Properties.Settings.Default.udpClientPort;
+            ServerPort = Brirorex.Properties.Settings.Default.udpServerPort;
+            ClientPort = Brirorex.Properties.Settings.Default.udpClientPort;
 
             AppMode mode = AppMode.Local;
             // If both flags are stored, Server takes precedence over Client.

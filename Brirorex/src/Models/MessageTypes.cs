@@ -399,8 +399,6 @@ namespace Brirorex.Models
         {
             List<String> sl = new List<String>();
 
-            string formatstr = From.Uid.ToString(FormatCulture);
-
             sl.Add("XYZMat");
             sl.Add("Battery");
             sl.Add(BatteryStatus.ToString(FormatCulture));

@@ -79,8 +79,6 @@ namespace Brirorex.Models
         public override IEnumerable<String> ToCsv(CultureInfo FormatCulture, CsvDetailLevel Level = CsvDetailLevel.Mini)
         {
             List<string> csvEntries = new List<string>();
-            // The result of this call is discarded, so the device Uid does not appear in the row.
-            this.From.Uid.ToString(FormatCulture);
             csvEntries.Add("XYZRPY");
             csvEntries.Add("Battery");
             // No format string is given, so the battery value is written at full precision in the

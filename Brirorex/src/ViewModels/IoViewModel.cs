@@ -107,7 +107,7 @@ namespace Brirorex.ViewModels
 
         private void EvvoLia_OnCurrentAndFrequencyWithContextReceived(Header header, float CurrentCoilX, float CurrentCoilY, float CurrentCoilZ, float FrequencyX, float FrequencyY, float FrequencyZ, Object context)
         {
-            FireMessageReceived(new CurrentAndFrequency(header.packetNumber, new DeviceInfo(DeviceType.Source, (uint)header.source), CurrentCoilX, CurrentCoilY, CurrentCoilZ, FrequencyX, FrequencyY, FrequencyZ) { Context = context });
+            FireMessageReceived(new CurrentAndFrequency(header.packetNumber, new DeviceInfo(DeviceType.Source, header.source), CurrentCoilX, CurrentCoilY, CurrentCoilZ, FrequencyX, FrequencyY, FrequencyZ) { Context = context });
         }
 
         /// <summary>
@@ -124,7 +124,7 @@ namespace Brirorex.ViewModels
             cali.CoilCurrent_Y = ySrcCurrent;
             cali.CoilCurrent_Z = zSrcCurrent;
 
-            FireMessageReceived(new Calibration(header.packetNumber, new DeviceInfo(DeviceType.Sensor, (uint)header.source), cali, Calibration.SensorChannel.X) { Context = context });
+            FireMessageReceived(new Calibration(header.packetNumber, new DeviceInfo(DeviceType.Sensor, header.source), cali, Calibration.SensorChannel.X) { Context = context });
         }
 
         private void EvvoLia_OnBfieldYRawWithContextReceived(Header header, float xSrcBfield, float ySrcBfield, float zSrcBfield, float xSrcCurrent, float ySrcCurrent, float zSrcCurrent, Object context)
@@ -137,7 +137,7 @@ namespace Brirorex.ViewModels
             cali.CoilCurrent_Y = ySrcCurrent;
             cali.CoilCurrent_Z = zSrcCurrent;
 
-            FireMessageReceived(new Calibration(header.packetNumber, new DeviceInfo(DeviceType.Sensor, (uint)header.source), cali, Calibration.SensorChannel.Y) { Context = context });
+            FireMessageReceived(new Calibration(header.packetNumber, new DeviceInfo(DeviceType.Sensor, header.source), cali, Calibration.SensorChannel.Y) { Context = context });
         }
 
         private void EvvoLia_OnBfieldZRawWithContextReceived(Header header, float xSrcBfield, float ySrcBfield, float zSrcBfield, float xSrcCurrent, float ySrcCurrent, float zSrcCurrent, Object context)
@@ -150,14 +150,14 @@ namespace Brirorex.ViewModels
             cali.CoilCurrent_Y = ySrcCurrent;
             cali.CoilCurrent_Z = zSrcCurrent;
 
-            FireMessageReceived(new Calibration(header.packetNumber, new DeviceInfo(DeviceType.Sensor, (uint)header.source), cali, Calibration.SensorChannel.Z) { Context = context });
+            FireMessageReceived(new Calibration(header.packetNumber, new DeviceInfo(DeviceType.Sensor, header.source), cali, Calibration.SensorChannel.Z) { Context = context });
         }
 
         private void EvvoLia_OnPositionWithContextReceived(Header header, float posX, float posY, float posZ, float QuatX, float QuatY, float QuatZ, float QuatW, byte status, byte sourceId, Object context)
         {
             Quaternion q = new Quaternion(QuatX, QuatY, QuatZ, QuatW);
             Vector3D v = new Vector3D(posX, posY, posZ);
-            FireMessageReceived(new PositionQuaternion(header.packetNumber, new DeviceInfo(DeviceType.Sensor, (uint)header.source), q, v, status, sourceId) { Context = context });
+            FireMessageReceived(new PositionQuaternion(header.packetNumber, new DeviceInfo(DeviceType.Sensor, header.source), q, v, status, sourceId) { Context = context });
         }
 
         /// <summary>

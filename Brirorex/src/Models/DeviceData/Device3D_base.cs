@@ -383,7 +383,7 @@ namespace  Brirorex.Models.DeviceData
             if (Messages.DictTypeToEnumeration.TryGetValue(message.GetType(), out msgType)) {
                 switch (msgType) {
                     case MessageType.PositionQuaternion:
-                        sourceID = (byte)((PositionQuaternion)message).SourceID;
+                        sourceID = ((PositionQuaternion)message).SourceID;
                         break;
                 }
             }
